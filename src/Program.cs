@@ -8,9 +8,14 @@ using System.Runtime.InteropServices;
 using jalmero.Ftp;
 using System.Reflection;
 using System.IO;
+using System.Json;
+using System.Windows;
 
 namespace FTPSimple
 {
+	public enum CommandCode { None, Help, Setting, Lang, UploadFile, UploadDirectory, DownloadFile, DownloadDirectory }
+	public enum LangEnum { Auto = 0, Chinese, English, French, German, Italian }
+
     /// <summary>
     /// Entry point: with no arguments, or only a /lang option, it opens the window; otherwise it
     /// runs the commands in order on the console.
@@ -332,4 +337,10 @@ namespace FTPSimple
     }
  
     }
+}
+
+
+namespace System.Json
+{
+    public enum JsonType { String, Number, Object, Array, Boolean }
 }

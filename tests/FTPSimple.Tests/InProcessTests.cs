@@ -1,0 +1,75 @@
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using jalmero.Ftp;
+using Xunit;
+
+namespace FTPSimple.Tests
+{
+    /// <summary>
+    /// What waits for a click (the error box, the window's answer) is run in-process. Setting here
+    /// reads the test host's config, so nothing is saved.
+    /// </summary>
+    public class InProcessTests : IClassFixture<FtpServer>
+    {
+        private readonly Setting setting;
+
+        public InProcessTests(FtpServer server)
+        {
+            setting = new Setting() { Host = "127.0.0.1", Port = server.Port, Username = "user", Password = "pass" };
+            setting.langIndex = LangEnum.English;
+            FtpClientHelper.setting = setting;
+        }
+
+        [Fact]
+        public void FailedTransfer_LeavesTheServersMessageInFtpErrMsgAndTheLog()
+        {
+            string url = setting.FtpRootUrl + "missing.txt";
+            int writes = Logger.AllWriteCount;
+            Assert.False(FtpClientHelper.DownLoadFileFromFtp(new TransmitFile(url, Path.Combine(Path.GetTempPath(), "missing.txt"), -1), false));
+            Assert.StartsWith("550 ", FtpClientHelper.ftpErrMsg);
+            Assert.True(SpinWait.SpinUntil(() => Logger.AllWriteCount > writes, 5000));
+            Assert.Contains(Logger.ReadAllLines(), line => line.EndsWith($"Error]: DownloadFile {url} {FtpClientHelper.ftpErrMsg}"));
+        }
+
+        [Fact]
+        public void ParseCommond_PutsLangFirstAndKeepsItOutOfTheOptionalPath()
+        {
+            var commands = Program.ParseCommond(new[] { "-df", "remote.txt", "/lang:fra" });
+            Assert.Equal(new[] { CommandCode.Lang, CommandCode.DownloadFile }, commands.Select(c => c.Code).ToArray());
+            Assert.Equal(new[] { "fra" }, commands[0].Params);
+            Assert.Equal(new[] { "remote.txt" }, commands[1].Params);
+        }
+
+        [Fact]
+        public void Window_SwitchesLanguageAtOnceAndTestPutsItsAnswerInTheLogList()
+        {
+            try
+            {
+                using (Form form = new Form(setting))
+                {
+                    form.Show();
+                    ((ComboBox)form.Controls.Find("comboBoxLang", true)[0]).SelectedIndex = (int)LangEnum.French;
+                    Assert.Equal("FTP Hôte:", form.Controls.Find("labelHost", true)[0].Text);
+                    Assert.Equal("Appliquer", form.Controls.Find("buttonSetting", true)[0].Text);
+
+                    // Test answers in a modal box; the timer closes it once it is open.
+                    using (System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer() { Interval = 200 })
+                    {
+                        closer.Tick += (s, e) => Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f != form).ToList().ForEach(f => f.Close());
+                        closer.Start();
+                        ((Button)form.Controls.Find("buttonTest", true)[0]).PerformClick();
+                    }
+                    ListBox log = (ListBox)form.Controls.Find("listBoxLog", true)[0];
+                    Assert.EndsWith($"Info]: Test {setting.FtpRootUrl} Succès\r\n", (string)log.Items[0]);
+                }
+            }
+            finally
+            {
+                Logger.bUI = false;
+                Logger.ListBox = null;
+            }
+        }
+    }
+}
