@@ -82,7 +82,7 @@ namespace jalmero.Ftp
                     string[] lines = GetFileList(file.Src);
                     if (lines == null)
                         return false;
-                    ParseListLine(lines.FirstOrDefault() ?? "", out bool isFolder, out size, out string name);
+                    ParseListLine(lines.FirstOrDefault() ?? "", out _, out size, out _);
                 }
                 using (WebResponse response = CreateRequest(file.Src, WebRequestMethods.Ftp.DownloadFile).GetResponse())
                 using (Stream remote = response.GetResponseStream())
