@@ -26,11 +26,17 @@ namespace FTPSimple.Tests
         public void FailedTransfer_LeavesTheServersMessageInFtpErrMsgAndTheLog()
         {
             string url = setting.FtpRootUrl + "missing.txt";
-            int writes = Logger.AllWriteCount;
             Assert.False(FtpClientHelper.DownLoadFileFromFtp(new TransmitFile(url, Path.Combine(Path.GetTempPath(), "missing.txt"), -1), false));
             Assert.StartsWith("550 ", FtpClientHelper.ftpErrMsg);
-            Assert.True(SpinWait.SpinUntil(() => Logger.AllWriteCount > writes, 5000));
-            Assert.Contains(Logger.ReadAllLines(), line => line.EndsWith($"Error]: DownloadFile {url} {FtpClientHelper.ftpErrMsg}"));
+            // Logger writes its batch a moment later, and fails to if the file is open without write sharing.
+            string line = $"Error]: DownloadFile {url} {FtpClientHelper.ftpErrMsg}\r\n";
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(Logger.FULL_NAME) && SharedRead(Logger.FULL_NAME).Contains(line), 5000));
+        }
+
+        private static string SharedRead(string path)
+        {
+            using (StreamReader reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return reader.ReadToEnd();
         }
 
         [Fact]
