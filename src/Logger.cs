@@ -124,7 +124,8 @@ namespace FTPSimple
         /// </summary>
         private static void _Write()
         {
-            // _Write reads and clears the shared buffer under writeLocker only, not Locker.
+            // _Write reads and clears the shared buffer under Locker, as Write fills it.
+            lock (Locker)
             lock (writeLocker)
             {
                 long nLen = 0; 
@@ -241,13 +242,17 @@ namespace FTPSimple
             if (fi.Length <= maxFileSizeInBytes)
                 return;
              
-            string[] lines = File.ReadAllLines(filePath);
-            // 截取数组的后半部分
-            int halfIndex = lines.Length / 2; 
-            string[] truncatedLines = new string[lines.Length - halfIndex];
-            Array.Copy(lines, halfIndex, truncatedLines, 0, truncatedLines.Length);
-            // 将截取后的内容写回文件
-            File.WriteAllLines(filePath, truncatedLines);
+            lock (writeLocker)
+            {
+                string[] lines = File.ReadAllLines(filePath);
+                // 截取数组的后半部分
+                int halfIndex = lines.Length / 2; 
+                string[] truncatedLines = new string[lines.Length - halfIndex];
+                Array.Copy(lines, halfIndex, truncatedLines, 0, truncatedLines.Length);
+                // 将截取后的内容写回文件
+                // with the byte order mark, the three bytes that _Write's truncation keeps
+                File.WriteAllLines(filePath, truncatedLines, Encoding.UTF8);
+            }
         }
 
         public static string[] ReadAllLines()

@@ -174,8 +174,8 @@ namespace FTPSimple
                         }
                         cmd.Params = new List<string>() { args[++i] };
                         // The optional second path is taken only when a next argument exists and
-                        // is not a /lang option; any other dash word there is taken as the path.
-                        if (i < (args.Length - 1) && !args[i + 1].StartsWith("/lang:"))
+                        // is neither a /lang option nor a dash word, which starts the next command.
+                        if (i < (args.Length - 1) && !args[i + 1].StartsWith("/lang:") && !args[i + 1].StartsWith("-"))
                             cmd.Params.Add(args[++i]);
                         break;
 
@@ -215,11 +215,12 @@ namespace FTPSimple
             case CommandCode.UploadDirectory:
             case CommandCode.DownloadFile:
             case CommandCode.DownloadDirectory:
-                // Leading and trailing slashes are removed so each path joins FtpRootUrl without
-                // doubling or losing a separator.
+                // Leading and trailing slashes are removed so each FTP path joins FtpRootUrl without
+                // doubling or losing a separator; a local path keeps its leading ones (a root or share).
                 char[] trimCharsPath = new char[] { '\\', '/' }; //去掉前后的\\和/
-                string src = cmd.Params[0].Trim(trimCharsPath);
-                string url = cmd.Params.Count > 1 ? cmd.Params[1].Trim(trimCharsPath) : "";
+                bool upload = cmd.Code == CommandCode.UploadFile || cmd.Code == CommandCode.UploadDirectory;
+                string src = upload ? cmd.Params[0].TrimEnd(trimCharsPath) : cmd.Params[0].Trim(trimCharsPath);
+                string url = cmd.Params.Count > 1 ? (upload ? cmd.Params[1].Trim(trimCharsPath) : cmd.Params[1].TrimEnd(trimCharsPath)) : "";
                 try
                 {
 

@@ -93,11 +93,11 @@ namespace FTPSimple.Tests
         }
 
         [Fact]
-        public void UploadFile_GoesToTheRootUnderItsOwnNameOrToTheGivenPath()
+        public void UploadFile_GoesToTheRootUnderItsOwnNameOrToTheGivenPathFromARelativeOrAbsolutePath()
         {
             App.Write(Path.Combine(local, "uf.txt"), "uf");
             Assert.Equal(0, app.Run("-uf", "uf.txt").ExitCode);
-            Assert.Equal(0, app.Run("-uf", "uf.txt", "uf-renamed.txt").ExitCode);
+            Assert.Equal(0, app.Run("-uf", Path.Combine(local, "uf.txt"), "uf-renamed.txt").ExitCode);
             Assert.Equal("uf", File.ReadAllText(Path.Combine(remote, "uf.txt")));
             Assert.Equal("uf", File.ReadAllText(Path.Combine(remote, "uf-renamed.txt")));
         }
@@ -123,11 +123,11 @@ namespace FTPSimple.Tests
         }
 
         [Fact]
-        public void DownloadFolder_TakesSubfolders()
+        public void DownloadFolder_TakesSubfoldersIntoAnAbsolutePath()
         {
             App.Write(Path.Combine(remote, "dd", "dd-a.txt"), "a");
             App.Write(Path.Combine(remote, "dd", "dd-sub", "dd-b.txt"), "b");
-            Assert.Equal(0, app.Run("-dd", "dd", "dd-local").ExitCode);
+            Assert.Equal(0, app.Run("-dd", "dd", Path.Combine(local, "dd-local")).ExitCode);
             Assert.Equal("a", File.ReadAllText(Path.Combine(local, "dd-local", "dd-a.txt")));
             Assert.Equal("b", File.ReadAllText(Path.Combine(local, "dd-local", "dd-sub", "dd-b.txt")));
         }

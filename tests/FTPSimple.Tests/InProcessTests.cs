@@ -33,6 +33,19 @@ namespace FTPSimple.Tests
             Assert.True(SpinWait.SpinUntil(() => File.Exists(Logger.FULL_NAME) && SharedRead(Logger.FULL_NAME).Contains(line), 5000));
         }
 
+        [Fact]
+        public void Logger_KeepsLinesLoggedWhileABatchIsBeingWritten()
+        {
+            string tag = System.Guid.NewGuid().ToString("N");
+            Thread[] writers = Enumerable.Range(0, 4).Select(t => new Thread(() =>
+            {
+                for (int i = 0; i < 1000; i++) { Logger.Info(tag, t.ToString(), i.ToString()); Thread.Sleep(1); }
+            })).ToArray();
+            foreach (Thread writer in writers) writer.Start();
+            foreach (Thread writer in writers) writer.Join();
+            Assert.True(SpinWait.SpinUntil(() => SharedRead(Logger.FULL_NAME).Split('\n').Count(l => l.Contains(tag)) == 4000, 5000));
+        }
+
         private static string SharedRead(string path)
         {
             using (StreamReader reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
@@ -40,12 +53,16 @@ namespace FTPSimple.Tests
         }
 
         [Fact]
-        public void ParseCommond_PutsLangFirstAndKeepsItOutOfTheOptionalPath()
+        public void ParseCommond_PutsLangFirstAndKeepsItAndCommandsOutOfTheOptionalPath()
         {
             var commands = Program.ParseCommond(new[] { "-df", "remote.txt", "/lang:fra" });
             Assert.Equal(new[] { CommandCode.Lang, CommandCode.DownloadFile }, commands.Select(c => c.Code).ToArray());
             Assert.Equal(new[] { "fra" }, commands[0].Params);
             Assert.Equal(new[] { "remote.txt" }, commands[1].Params);
+            // A command word after a lone source path starts the next command.
+            commands = Program.ParseCommond(new[] { "-uf", "a.txt", "-df", "b.txt" });
+            Assert.Equal(new[] { CommandCode.UploadFile, CommandCode.DownloadFile }, commands.Select(c => c.Code).ToArray());
+            Assert.Equal(new[] { "a.txt" }, commands[0].Params);
         }
 
         [Fact]
