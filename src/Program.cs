@@ -8,7 +8,6 @@ using System.Runtime.InteropServices;
 using jalmero.Ftp;
 using System.Reflection;
 using System.IO;
-using System.Json;
 using System.Windows;
 
 namespace FTPSimple
@@ -338,10 +337,4 @@ namespace FTPSimple
     }
  
     }
-}
-
-
-namespace System.Json
-{
-    public enum JsonType { String, Number, Object, Array, Boolean }
 }
