@@ -48,12 +48,12 @@ namespace FTPSimple
             if (eventName == null)
                 eventName = Application.StartupPath.Replace("\\","");
 
-            bool isExit; 
-            // isExit is true only when this call created the event; a second instance gets false
+            bool createdNew; 
+            // createdNew is true only when this call created the event; a second instance gets false
             // and exits with 1.
-            waitEvent = new EventWaitHandle(false, EventResetMode.AutoReset, eventName, out isExit);
+            waitEvent = new EventWaitHandle(false, EventResetMode.AutoReset, eventName, out createdNew);
             //eventName 是此名称将在整个系统中的所有进程中可见。  
-            if (!isExit)
+            if (!createdNew)
             {
                 return 1;
             }
