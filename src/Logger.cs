@@ -160,8 +160,7 @@ namespace FTPSimple
                 {
                     try
                     {
-                        string path = Logger.FULL_NAME; 
-                        FileInfo fi = new FileInfo(path);
+                        FileInfo fi = new FileInfo(Logger.FULL_NAME);
                         if (fi.Exists && fi.Length > MaxLogSize)
                         {
                             //超出，保留尾部数据

@@ -264,7 +264,7 @@ namespace FTPSimple
                                 if(cmd.Params.Count == 1)
                                     url = Path.Combine(Application.StartupPath, Path.GetFileName(src)); // 下载到当前目录根目录
                                 else
-                                    url = Path.Combine(Application.StartupPath); // 下载到当前目录
+                                    url = Application.StartupPath; // 下载到当前目录
                             }
                             src = setting.FtpRootUrl + src;
                             break;

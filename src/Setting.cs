@@ -28,7 +28,6 @@ namespace FTPSimple
     /// Configuration is persisted in the executable's standard .NET configuration file,
     /// which is created automatically if it does not already exist.
     /// </remarks>
-    // ── Setting.cs ──────────────────────────────────────────────
     public class Setting
     {
         // Shared property
@@ -352,8 +351,7 @@ namespace FTPSimple
                 byte[] encryptedBytes = encryptor.TransformFinalBlock(plainBytes, 0, plainBytes.Length);
                 // convert secondly: binary -> base64 (UTF8) -> base64 (UTF8)
                 string base64 = Convert.ToBase64String(encryptedBytes);
-                string base64x2 = Convert.ToBase64String(Encoding.UTF8.GetBytes(base64));
-                return base64x2;
+                return Convert.ToBase64String(Encoding.UTF8.GetBytes(base64));
             } 
         }
 
